@@ -1,0 +1,238 @@
+using System.Windows.Input;
+using System.Windows;
+using TechTool.Helpers;
+using System.Text.RegularExpressions;
+
+namespace TechTool.ViewModel
+{
+    /// <summary>
+    /// Dialog state for realtime recording; every setter writes straight back to the Presenter, so
+    /// edits take effect as they are typed, not on close.
+    /// </summary>
+    public class RecordRealtimeModalViewModel : ObservableObject
+    {
+
+        Presenter _vm;
+
+        public string OutputFilename {get; set;}
+        private string _od;
+        public string OutputDirectory
+        {
+            get { return _od; }
+            set
+            {
+                _od = value;
+                RaisePropertyChangedEvent("OutputDirectory");
+            }
+        }
+        private bool isindef;
+        public bool IsIndefinite
+        {
+            get {return isindef;}
+            set {
+                isindef = value;
+                // Duration is only editable when recording has a fixed end.
+                DurationEnabled = !value;
+                RaisePropertyChangedEvent("IsIndefinite");
+                if (_vm != null)
+                {
+                    _vm.RecordRealtimeIndefinitely = IsIndefinite;
+                }
+                // Duration and Period are re-raised so their validation reruns; Period's check
+                // against Duration only applies when not indefinite.
+                RaisePropertyChangedEvent("Duration");
+                RaisePropertyChangedEvent("Period");
+            }
+        }
+		private int d;
+        public int Duration {
+            get {return d;}
+            set {
+                d = value;
+                RaisePropertyChangedEvent("Duration");
+				// Period is re-raised because its validity depends on Duration.
+				RaisePropertyChangedEvent ("Period");
+                if (_vm != null)
+                {
+                    _vm.RealtimeRecordDuration = Duration;
+                }
+            }
+        }
+		private int p;
+        public int Period {
+            get {return p;}
+            set {
+                p = value;
+                RaisePropertyChangedEvent("Period");
+                if (_vm != null)
+                {
+                    _vm.RealtimeRecordPeriod = Period;
+                }
+            }
+        }
+		private bool _periodValid = true;
+		private bool _durationValid = true;
+		/// <summary>
+		/// Limits to 5 digits, so the largest accepted period is 99999 seconds; a negative value
+		/// fails on the minus sign.
+		/// </summary>
+		Regex PeriodRegex = new Regex(@"^\d{1,5}$");
+		/// <summary>
+		/// Limits to 6 digits, so the largest accepted duration is 999999 seconds.
+		/// </summary>
+		Regex DurationRegex = new Regex(@"^\d{1,6}$");
+
+		private bool dEnable;
+        public bool DurationEnabled {
+            get {return dEnable;}
+            set {
+                dEnable = value;
+                RaisePropertyChangedEvent("DurationEnabled");
+                if (_vm != null)
+                {
+                    _vm.RealtimeDurationEnabled = DurationEnabled;
+                }
+
+            }
+        }
+
+        
+        public ICommand BrowseButtonClick { get; set; }
+
+        public RecordRealtimeModalViewModel(string fn, Presenter vm)
+        {
+            _vm = vm;
+
+            OutputFilename = fn;
+            OutputDirectory = vm.RealtimeSaveToPath;
+
+
+            // IsIndefinite is set before Duration so that DurationEnabled is then overwritten by
+            // the stored Presenter value below.
+            IsIndefinite = vm.RecordRealtimeIndefinitely;
+			Duration = vm.RealtimeRecordDuration;
+            Period = vm.RealtimeRecordPeriod;
+            DurationEnabled = vm.RealtimeDurationEnabled;
+        }
+		private bool _isValid;
+		public bool IsValid
+		{
+			get
+			{
+				// Computed from the two per-field flags; the setter only decides whether to raise
+				// the change event.
+				return _periodValid && _durationValid;
+			}
+			set
+			{
+				if (_isValid != value)
+				{
+					_isValid = value;
+					RaisePropertyChangedEvent("IsValid");
+				}
+			}
+		}
+
+		public string Error
+		{
+			get { return null; }
+		}
+
+		/// <summary>
+		/// Validation runs when the binding asks for a property's error; the flags it sets feed
+		/// IsValid.
+		/// </summary>
+		public string this[string propertyName]
+		{
+			get
+			{
+				string validationResult = string.Empty;
+
+				switch (propertyName)
+				{
+					case "Period":
+						
+						if (Period < 1)
+						{
+							_periodValid = false;
+							IsValid = false;
+							validationResult = "Sample rate must be greater than: " + 1 + " seconds";
+						}
+						else
+						{
+							if (PeriodRegex.Match(Period.ToString()).Success == false)
+							{
+								_periodValid = false;
+								IsValid = false;
+								validationResult = "Sample rate must be an integer value (<= 99 999 seconds)";
+							}
+							else
+							{
+								if (!IsIndefinite)
+								{
+									// Period equal to Duration passes; for example, 10 and 10
+									// gives one sample.
+									if (Period > Duration)
+									{
+										_periodValid = false;
+										IsValid = false;
+										validationResult = "Sample rate must be less than the duration of recording.";
+									}
+									else
+									{
+										_periodValid = true;
+										IsValid = true;
+									}
+								}
+								else
+								{
+									_periodValid = true;
+									IsValid = true;
+								}
+							}
+						}
+						break;
+
+					case "Duration":
+						// Reads the Presenter's flag rather than IsIndefinite; the IsIndefinite
+						// setter keeps the two equal.
+						if (!_vm.RecordRealtimeIndefinitely)
+						{
+							if (Duration < 1)
+							{
+								_durationValid = false;
+								IsValid = false;
+								validationResult = "Duration must be at least: " + 1 + " seconds";
+							}
+							else
+							{
+								if (DurationRegex.Match(Duration.ToString()).Success == false)
+								{
+									_durationValid = false;
+									IsValid = false;
+									validationResult = "Duration must be an integer value (<= 999 999 seconds)";
+								}
+								else
+								{
+									_durationValid = true;
+									IsValid = true;
+								}
+							}
+						}
+						else
+						{
+							_durationValid = true;
+							IsValid = true;
+						}
+						break;
+					default:
+						break;
+				}
+				
+				// return the error message if the content is invalid
+				return validationResult;
+			}
+		}
+
+	}
+}
