@@ -18,14 +18,16 @@ namespace CustomControls2
     public partial class FloatUpDownTextBox : TextBox
     {
         public static readonly DependencyProperty MaxValueProperty = DependencyProperty.Register("MaxValue",
-                typeof(float), typeof(FloatUpDownTextBox), new UIPropertyMetadata(float.MaxValue));
+                typeof(float), typeof(FloatUpDownTextBox), new UIPropertyMetadata(float.MaxValue,
+                (d, e) => (d as FloatUpDownTextBox).MaxValueChangedCallback((float)e.OldValue, (float)e.NewValue)));
 
         /// <summary>
         /// MinValue defaults to 0, so a minus sign is refused unless a negative MinValue is set;
         /// MaxValue defaults to float.MaxValue.
         /// </summary>
         public static readonly DependencyProperty MinValueProperty = DependencyProperty.Register("MinValue",
-                typeof(float), typeof(FloatUpDownTextBox), new UIPropertyMetadata(0.0f));
+                typeof(float), typeof(FloatUpDownTextBox), new UIPropertyMetadata(0.0f,
+                (d, e) => (d as FloatUpDownTextBox).MinValueChangedCallback((float)e.OldValue, (float)e.NewValue)));
 
         /// <summary>
         /// With 0 the value uses default float formatting; otherwise that many fixed decimals are

@@ -204,9 +204,9 @@ namespace TechTool
                     Write(string.Format("{0:X2} ", buf[i]));
                 }
 
-                //dont begin new line if line already finished
-                if ((len - 1) % 32 != 0)
-                    Write("\n");
+                // The loop only begins rows: the last one, and the open line, are ended here so
+                // that the next message gets its timestamp again.
+                WriteLine("");
             }
 
         }

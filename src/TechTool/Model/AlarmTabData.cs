@@ -3,7 +3,7 @@ namespace TechTool.Model
     using System;
     using System.Collections;
     using TechTool.Helpers;
-    using IFC65XXComms;
+    using static IFC65XXComms;
 
     public class AlarmTabData : ObservableObject
     {

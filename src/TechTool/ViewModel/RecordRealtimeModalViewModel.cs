@@ -2,6 +2,7 @@ using System.Windows.Input;
 using System.Windows;
 using TechTool.Helpers;
 using System.Text.RegularExpressions;
+using System.ComponentModel;
 
 namespace TechTool.ViewModel
 {
@@ -9,7 +10,7 @@ namespace TechTool.ViewModel
     /// Dialog state for realtime recording; every setter writes straight back to the Presenter, so
     /// edits take effect as they are typed, not on close.
     /// </summary>
-    public class RecordRealtimeModalViewModel : ObservableObject
+    public class RecordRealtimeModalViewModel : ObservableObject, IDataErrorInfo
     {
 
         Presenter _vm;
@@ -113,6 +114,20 @@ namespace TechTool.ViewModel
 			Duration = vm.RealtimeRecordDuration;
             Period = vm.RealtimeRecordPeriod;
             DurationEnabled = vm.RealtimeDurationEnabled;
+
+            BrowseButtonClick = new RelayCommand(param => OnBrowse());
+        }
+
+        private void OnBrowse()
+        {
+            using (System.Windows.Forms.FolderBrowserDialog dialog = new System.Windows.Forms.FolderBrowserDialog())
+            {
+                dialog.SelectedPath = OutputDirectory;
+                if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                {
+                    OutputDirectory = dialog.SelectedPath;
+                }
+            }
         }
 		private bool _isValid;
 		public bool IsValid
