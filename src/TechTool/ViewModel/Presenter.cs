@@ -804,11 +804,10 @@ namespace TechTool.ViewModel
                         if (buf[0] == 255 && buf[2] == 142)
                         {
                             Int16 val = buf[3];
-                            // This reads into the NC flag, while the matching write sends the NO
-                            // flag. Both must stay consistent inside AlarmTabData.
-                            AlarmData.AlarmRelayPolarityNC = (val != 0);
+                            // The same NO flag that WRITE_AlarmRelayPolarity sends.
+                            AlarmData.AlarmRelayPolarityNO = (val != 0);
 
-                            if (Logging.IfLogging()) Logging.Info("ProcessReceivedMessage() AlarmRelayPolarityNC=" + AlarmData.AlarmRelayPolarityNC);
+                            if (Logging.IfLogging()) Logging.Info("ProcessReceivedMessage() AlarmRelayPolarityNO=" + AlarmData.AlarmRelayPolarityNO);
 
                             bret = true;
                         }
