@@ -2582,6 +2582,8 @@ namespace TechTool.ViewModel
                 {
                     _criticalFaultsManuf = value;
                     RaisePropertyChangedEvent("CriticalFaultsManuf");
+                    // CriticalFaultsLed's getter reads this flag too.
+                    RaisePropertyChangedEvent("CriticalFaultsLed");
                 }
             }
         }
