@@ -211,7 +211,7 @@ namespace CustomControls2
         /// </summary>
         private void control_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            if ("0123456789.".IndexOf(e.Text) < 0)
+            if (("0123456789" + CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator).IndexOf(e.Text) < 0)
             {
                 // A minus is accepted only into an empty box, or at the start when no leading
                 // minus is left after removing the selection.
@@ -289,8 +289,8 @@ namespace CustomControls2
 
         private void Control_MouseWheel(object sender, MouseWheelEventArgs e)
         {
-            // The raw wheel delta is added as the step, and its sign gives the direction.
-            Add(e.Delta);
+            // One notch is a step of 1, like the buttons; the delta's sign gives the direction.
+            Add(Math.Sign(e.Delta));
         }
 
         /// <summary>
@@ -334,7 +334,10 @@ namespace CustomControls2
             float result;
             if (float.TryParse(this.Text, out result))
             {
-                FixValue(result);
+                if (FixValue(result))
+                {
+                    Value = result;
+                }
             }
         }
 
@@ -413,7 +416,7 @@ namespace CustomControls2
             get { return (float)GetValue(ValueProperty); }
             set
             {
-                TechTool.Logging.Info(string.Format("DEVTEST Value=", value));
+                TechTool.Logging.Info(string.Format("DEVTEST Value={0}", value));
                 SetValue(ValueProperty, value);
             }
         }
