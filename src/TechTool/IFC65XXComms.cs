@@ -354,7 +354,7 @@ namespace TechTool
 
             if (endOfMsg)
             {
-                if (dataLen < 2)
+                if (dataLen < 3)
                 {
                     // a raw message may not have address
                     // and command, so may look like a
@@ -773,9 +773,8 @@ namespace TechTool
         }
 
         /// <summary>
-        /// Returns 0 for success and 1 for failure. A reply that is not the 0x90 write
-        /// acknowledgement, with length 2, is not checked further and still returns 0. Only a
-        /// missing reply or a matching acknowledgement with a bad checksum gives 1.
+        /// Returns 0 for success and 1 for failure. Only the 0x90 write acknowledgement, with
+        /// length 2 and a good checksum, gives 0; a missing or any other reply gives 1.
         /// </summary>
         public int WriteAlarmEnable1(bool val)
         {
@@ -821,6 +820,10 @@ namespace TechTool
 
                     return 1;
                 }
+            }
+            else
+            {
+                return 1;
             }
 
             if (Logging.IfLogging())
@@ -960,6 +963,10 @@ namespace TechTool
                     return 1;
                 }
             }
+            else
+            {
+                return 1;
+            }
 
             if (Logging.IfLogging())
             {
@@ -1056,8 +1063,7 @@ namespace TechTool
         }
 
         /// <summary>
-        /// Unlike the other writes, this one expects an acknowledgement of length 4 with marker
-        /// 0x94. Any other reply still returns 0.
+        /// Returns 0 for success and 1 for failure, using the 0x90 acknowledgement rule.
         /// </summary>
         public int WriteAlarmSettlingTime1(UInt16 val)
         {
@@ -1091,8 +1097,8 @@ namespace TechTool
             }
 
             if (buf[0] == 0xFF &&
-                buf[1] == (byte)4 &&
-                buf[2] == 0x94)
+                buf[1] == (byte)2 &&
+                buf[2] == 0x90)
             {
                 if (!ChecksumValid(buf, buf.Length))
                 {
@@ -1104,6 +1110,10 @@ namespace TechTool
                     }
                     return 1;
                 }
+            }
+            else
+            {
+                return 1;
             }
 
             if (Logging.IfLogging())
@@ -1255,6 +1265,10 @@ namespace TechTool
                     return 1;
                 }
             }
+            else
+            {
+                return 1;
+            }
 
             if (Logging.IfLogging())
             {
@@ -1401,6 +1415,10 @@ namespace TechTool
                     }
                     return 1;
                 }
+            }
+            else
+            {
+                return 1;
             }
 
             if (Logging.IfLogging())
@@ -1650,6 +1668,10 @@ namespace TechTool
                     return 1;
                 }
             }
+            else
+            {
+                return 1;
+            }
 
             if (Logging.IfLogging())
             {
@@ -1801,6 +1823,10 @@ namespace TechTool
                     // not valid
                     return 1;
                 }
+            }
+            else
+            {
+                return 1;
             }
 
             if (Logging.IfLogging())
@@ -1955,6 +1981,10 @@ namespace TechTool
                     return 1;
                 }
             }
+            else
+            {
+                return 1;
+            }
 
             if (Logging.IfLogging())
             {
@@ -2091,6 +2121,10 @@ namespace TechTool
                     return 1;
                 }
             }
+            else
+            {
+                return 1;
+            }
 
             if (Logging.IfLogging())
             {
@@ -2225,6 +2259,10 @@ namespace TechTool
                     // not valid
                     return 1;
                 }
+            }
+            else
+            {
+                return 1;
             }
 
             if (Logging.IfLogging())
@@ -2375,6 +2413,10 @@ namespace TechTool
                     return 1;
                 }
             }
+            else
+            {
+                return 1;
+            }
 
             if (Logging.IfLogging())
             {
@@ -2524,6 +2566,10 @@ namespace TechTool
                     // not valid
                     return 1;
                 }
+            }
+            else
+            {
+                return 1;
             }
 
             if (Logging.IfLogging())
@@ -2677,6 +2723,10 @@ namespace TechTool
                     return 1;
                 }
             }
+            else
+            {
+                return 1;
+            }
 
             if (Logging.IfLogging())
             {
@@ -2825,6 +2875,10 @@ namespace TechTool
                     return 1;
                 }
             }
+            else
+            {
+                return 1;
+            }
 
             if (Logging.IfLogging())
             {
@@ -2970,6 +3024,10 @@ namespace TechTool
                     // not valid
                     return 1;
                 }
+            }
+            else
+            {
+                return 1;
             }
 
             if (Logging.IfLogging())

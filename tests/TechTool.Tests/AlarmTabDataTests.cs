@@ -25,6 +25,9 @@ namespace TechTool.Tests
             Assert.True(data.AlarmTabDirty);
             data.Update();
             Assert.False(data.AlarmTabDirty);
+
+            data.HighPressureTipPoint = 50.0f;
+            Assert.True(data.AlarmTabDirty);
         }
 
         [Fact]

@@ -60,6 +60,13 @@ namespace TechTool.Tests
         }
 
         [Fact]
+        public void WriteAnsweredWithOtherThanTheAck_Fails()
+        {
+            Reply(0xFF, 0x03, 0x8E, 0x01, 0x8F);
+            Assert.Equal(1, mComms.WriteAlarmEnable1(true));
+        }
+
+        [Fact]
         public void LengthOver40_GivesNull()
         {
             Reply(0xFF, 41);

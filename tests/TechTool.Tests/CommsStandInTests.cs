@@ -59,6 +59,8 @@ namespace TechTool.Tests
 
             Assert.Equal(0, mComms.WriteFlowSetpointSettlingTime1(1500));
             Assert.Equal(1500, mComms.ReadFlowSetpointSettlingTime1());
+            Assert.Equal(0, mComms.WriteAlarmSettlingTime1(2500));
+            Assert.Equal(2500, mComms.ReadAlarmSettlingTime1());
 
             // 133 per 32686 counts, and 100 per 24576: half a count either way.
             Assert.Equal(0, mComms.WriteHighPressureTipPoint1(66.51f));

@@ -500,10 +500,7 @@ namespace TechTool.Model
         private float mHighPressureTipPoint_cmp;
 
         /// <summary>
-        /// Setting the display value also overwrites _cmp, so the two stay in step. This setter
-        /// does not recompute the dirty flag, unlike the low pressure and flow ones. A change
-        /// becomes visible in AlarmTabDirty only on the next property change or through
-        /// HighPressureTipPoint_cmp.
+        /// Setting the display value also overwrites _cmp, so the two stay in step.
         /// </summary>
         public float HighPressureTipPoint
         {
@@ -516,6 +513,8 @@ namespace TechTool.Model
                 this.mHighPressureTipPoint = value;
                 this.mHighPressureTipPoint_cmp = value;
                 RaisePropertyChangedEvent("HighPressureTipPoint");
+
+                AlarmTabDirty = IsAlarmsDirty();
             }
         }
 
@@ -1092,10 +1091,9 @@ namespace TechTool.Model
         }
 
         /// <summary>
-        /// Treats two floats as equal when their absolute values, scaled by 10^decimal_places and
+        /// Treats two floats as equal when their values, scaled by 10^decimal_places and
         /// rounded to whole numbers, match. Example with 2 places: 1.234 and 1.2349 both scale to
-        /// 123, so they are equal, while 1.23 and 1.24 scale to 123 and 124 and differ. Signs are
-        /// dropped by Math.Abs, so -1.5 and 1.5 compare equal.
+        /// 123, so they are equal, while 1.23 and 1.24 scale to 123 and 124 and differ.
         /// </summary>
         private bool IsFloatsEqual(int decimal_places, float a, float b)
         {
@@ -1108,10 +1106,10 @@ namespace TechTool.Model
                     return true;
                 }
 
-                float m1 = Math.Abs(a) * (float)Math.Pow(10, decimal_places);
-                float m2 = Math.Abs(b) * (float)Math.Pow(10, decimal_places);
+                float m1 = a * (float)Math.Pow(10, decimal_places);
+                float m2 = b * (float)Math.Pow(10, decimal_places);
                 // Convert.ToInt32 rounds to the nearest even integer on a tie and throws
-                // OverflowException once the scaled value passes int.MaxValue (about 21,474,836.47
+                // OverflowException once the scaled value passes the int range (about 21,474,836.47
                 // at two places) or is NaN. The catch below turns any such throw into "not equal".
                 int intm1 = Convert.ToInt32(m1);
                 int intm2 = Convert.ToInt32(m2);

@@ -87,6 +87,8 @@ namespace TechTool.ViewModel
 
         BlockingQueue<byte[]> mSendMessageQueue;
         BlockingQueue<IFC65XXComms.MessageId> mMessageIdQueue;
+        // Held while an id and its bytes are queued or the queues are emptied, so they stay paired.
+        readonly object mMessageQueuesLock = new object();
         AutoResetEvent mSendMessageQueueRequest;
         ConnectionTimer mAliveTimer;
         IFC65XXComms.MessageId mLastMessageInUpdate;
@@ -479,9 +481,12 @@ namespace TechTool.ViewModel
             {
                 // The id must be queued before the bytes. The loop dequeues bytes first and then
                 // expects a matching id to be present.
-                if (mMessageIdQueue != null) mMessageIdQueue.Enqueue(id);
+                lock (mMessageQueuesLock)
+                {
+                    if (mMessageIdQueue != null) mMessageIdQueue.Enqueue(id);
 
-                if (mSendMessageQueue != null) mSendMessageQueue.Enqueue(buf);
+                    if (mSendMessageQueue != null) mSendMessageQueue.Enqueue(buf);
+                }
                 if (mSendMessageQueueRequest != null) mSendMessageQueueRequest.Set();
             }
         }
@@ -1139,9 +1144,12 @@ namespace TechTool.ViewModel
 
                     // Both queues are emptied so stale requests do not go out in a burst when the
                     // unit answers again.
-                    if (mMessageIdQueue != null) while (mMessageIdQueue.Count != 0) mMessageIdQueue.Dequeue();
+                    lock (mMessageQueuesLock)
+                    {
+                        if (mMessageIdQueue != null) while (mMessageIdQueue.Count != 0) mMessageIdQueue.Dequeue();
 
-                    if (mSendMessageQueue != null) while (mSendMessageQueue.Count != 0) mSendMessageQueue.Dequeue();
+                        if (mSendMessageQueue != null) while (mSendMessageQueue.Count != 0) mSendMessageQueue.Dequeue();
+                    }
                 }
 
                 mAliveTimer.SetNotConnectedWait(2);
@@ -1531,10 +1539,16 @@ namespace TechTool.ViewModel
                     {
                         UUT_Comms = new IFC65XXComms(SelectedComport, 19200, Parity.None, 8, StopBits.One);
                         UUT_Comms.Open();
-                        // The port is closed again after this probe. CommunicationsLoop reopens
-                        // the same object later.
-                        SerialNumber = UUT_Comms.ReadSerialNumber1();
-                        UUT_Comms.Close();
+                        // The port is closed again after this probe, even when it throws.
+                        // CommunicationsLoop reopens the same object later.
+                        try
+                        {
+                            SerialNumber = UUT_Comms.ReadSerialNumber1();
+                        }
+                        finally
+                        {
+                            UUT_Comms.Close();
+                        }
                     }
 
                     // A null serial means no unit answered, so the button text is restored and a
@@ -2975,9 +2989,7 @@ namespace TechTool.ViewModel
                 _plotValvePositionEnabled = value;
                 RaisePropertyChangedEvent("PlotValvePositionEnabled");
 
-                // This sets the field directly, so no change notice is raised for
-                // PlotValvePositionUid.
-                mPlotValvePositionUid = "PlotValvePosition_" + _plotValvePositionEnabled.ToString();
+                PlotValvePositionUid = "PlotValvePosition_" + _plotValvePositionEnabled.ToString();
             }
         }
 

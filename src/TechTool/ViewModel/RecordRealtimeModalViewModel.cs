@@ -129,20 +129,20 @@ namespace TechTool.ViewModel
                 }
             }
         }
-		private bool _isValid;
+		private bool _isValid = true;
 		public bool IsValid
 		{
 			get
 			{
 				// Computed from the two per-field flags; the setter only decides whether to raise
-				// the change event.
+				// the change event, by comparing them with the value last announced.
 				return _periodValid && _durationValid;
 			}
 			set
 			{
-				if (_isValid != value)
+				if (_isValid != IsValid)
 				{
-					_isValid = value;
+					_isValid = IsValid;
 					RaisePropertyChangedEvent("IsValid");
 				}
 			}
