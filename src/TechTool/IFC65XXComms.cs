@@ -146,10 +146,10 @@ namespace TechTool
         private byte[] setAlarmRelayEnableMsg = { 0x7F, 0x07, 0x10, 0x30, 0x01, 0x6E, 0x00, 0x00, 0x00 };
         private byte[] getAlarmLatchEnableMsg = { 0x7F, 0x05, 0x0E, 0x30, 0x01, 0x76, 0x00 };
         private byte[] setAlarmLatchEnableMsg = { 0x7F, 0x07, 0x10, 0x30, 0x01, 0x76, 0x00, 0x00, 0x00 };
-        private byte[] getHighPressureTipPoinMsg = { 0x7F, 0x05, 0x0E, 0x31, 0x02, 0x11, 0x00 };
-        private byte[] setHighPressureTipPoinMsg = { 0x7F, 0x07, 0x10, 0x31, 0x02, 0x11, 0x00, 0x00, 0x00 };
-        private byte[] getLowPressureTipPoinMsg = { 0x7F, 0x05, 0x0E, 0x31, 0x02, 0x12, 0x00 };
-        private byte[] setLowPressureTipPoinMsg = { 0x7F, 0x07, 0x10, 0x31, 0x02, 0x12, 0x00, 0x00, 0x00 };
+        private byte[] getHighPressureTipPointMsg = { 0x7F, 0x05, 0x0E, 0x31, 0x02, 0x11, 0x00 };
+        private byte[] setHighPressureTipPointMsg = { 0x7F, 0x07, 0x10, 0x31, 0x02, 0x11, 0x00, 0x00, 0x00 };
+        private byte[] getLowPressureTipPointMsg = { 0x7F, 0x05, 0x0E, 0x31, 0x02, 0x12, 0x00 };
+        private byte[] setLowPressureTipPointMsg = { 0x7F, 0x07, 0x10, 0x31, 0x02, 0x12, 0x00, 0x00, 0x00 };
         private byte[] getSetpointNotFlowAlarmEnableMsg = { 0x7F, 0x05, 0x0E, 0x33, 0x01, 0x0B, 0x4E };
         private byte[] setSetpointNotFlowAlarmEnableMsg = { 0x7F, 0x06, 0x10, 0x33, 0x01, 0x0B, 0x00, 0x00 };
         private byte[] getFlowDeltaMsg = { 0x7F, 0x05, 0x0E, 0x33, 0x01, 0x0E, 0x00 };
@@ -199,7 +199,7 @@ namespace TechTool
                 // handle.
                 if (m_serialport == null)
                 {
-                    m_serialport = new SerialPort(m_Comport, m_Baud, m_Parity, (int)m_Databits, m_Stopbits);
+                    m_serialport = new SerialPort(m_Comport, m_Baud, m_Parity, m_Databits, m_Stopbits);
                 }
                 // The receive buffer is made only when the port is not yet open. A second Open on
                 // an open port keeps the current buffer.
@@ -345,7 +345,7 @@ namespace TechTool
                 {
                     if (Logging.IfLogging())
                     {
-                        Logging.Error("RCV: exception - " + ex.Message.ToString());
+                        Logging.Error("RCV: exception - " + ex.Message);
                     }
                     break;
                 }
@@ -503,7 +503,7 @@ namespace TechTool
                 buf[2] == 0x8E)
             {
                 char[] optional = null;
-                int datacount = (int)buf[3];
+                int datacount = buf[3];
                 // The count must fit in what follows byte 4. Example: a 12-byte frame allows at
                 // most 8 characters. The count may include the checksum byte, because the bound is
                 // Length-4, not Length-5.
@@ -736,7 +736,7 @@ namespace TechTool
             {
                 if (ChecksumValid(buf, buf.Length))
                 {
-                    mAlarmEnable = (int)buf[3];
+                    mAlarmEnable = buf[3];
                 }
                 else
                 {
@@ -807,7 +807,7 @@ namespace TechTool
 
             // The write acknowledgement is 0xFF, length 2, 0x90, checksum.
             if (buf[0] == 0xFF &&
-                buf[1] == (byte)2 &&
+                buf[1] == 2 &&
                 buf[2] == 0x90)
             {
                 if (!ChecksumValid(buf, buf.Length))
@@ -881,7 +881,7 @@ namespace TechTool
                 // status after msg type
                 if (ChecksumValid(buf, buf.Length))
                 {
-                    mAlarmRelayPolarity = (int)buf[3];
+                    mAlarmRelayPolarity = buf[3];
                 }
                 else
                 {
@@ -949,7 +949,7 @@ namespace TechTool
             }
 
             if (buf[0] == 0xFF &&
-                buf[1] == (byte)2 &&
+                buf[1] == 2 &&
                 buf[2] == 0x90)
             {
                 if (!ChecksumValid(buf, buf.Length))
@@ -1097,7 +1097,7 @@ namespace TechTool
             }
 
             if (buf[0] == 0xFF &&
-                buf[1] == (byte)2 &&
+                buf[1] == 2 &&
                 buf[2] == 0x90)
             {
                 if (!ChecksumValid(buf, buf.Length))
@@ -1251,7 +1251,7 @@ namespace TechTool
             }
 
             if (buf[0] == 0xFF &&
-                buf[1] == (byte)2 &&
+                buf[1] == 2 &&
                 buf[2] == 0x90)
             {
                 if (!ChecksumValid(buf, buf.Length))
@@ -1402,7 +1402,7 @@ namespace TechTool
             }
 
             if (buf[0] == 0xFF &&
-                buf[1] == (byte)2 &&
+                buf[1] == 2 &&
                 buf[2] == 0x90)
             {
                 if (!ChecksumValid(buf, buf.Length))
@@ -1584,7 +1584,7 @@ namespace TechTool
             {
                 if (ChecksumValid(buf, buf.Length))
                 {
-                    mAlarmEnable = (int)buf[3];
+                    mAlarmEnable = buf[3];
                 }
                 else
                 {
@@ -1654,7 +1654,7 @@ namespace TechTool
             }
 
             if (buf[0] == 0xFF &&
-                buf[1] == (byte)2 &&
+                buf[1] == 2 &&
                 buf[2] == 0x90)
             {
                 if (!ChecksumValid(buf, buf.Length))
@@ -1683,10 +1683,10 @@ namespace TechTool
         public byte[] ReadHighPressureTipPoint()
         {
             // message len includes esc, command, and checksum
-            int msglen = getHighPressureTipPoinMsg.Count();
+            int msglen = getHighPressureTipPointMsg.Count();
             // set checksum in message
-            getHighPressureTipPoinMsg[msglen - 1] = Checksum(getHighPressureTipPoinMsg, msglen);
-            return getHighPressureTipPoinMsg;
+            getHighPressureTipPointMsg[msglen - 1] = Checksum(getHighPressureTipPointMsg, msglen);
+            return getHighPressureTipPointMsg;
         }
 
         /// <summary>
@@ -1700,12 +1700,12 @@ namespace TechTool
                 return 0;
             }
 
-            float mHighPressureTipPoint = (float)0.0;
+            float mHighPressureTipPoint = 0;
 
             // message len includes esc, command, and checksum
-            int msglen = getHighPressureTipPoinMsg.Count();
+            int msglen = getHighPressureTipPointMsg.Count();
             // set checksum in message
-            Write(getHighPressureTipPoinMsg, msglen);
+            Write(getHighPressureTipPointMsg, msglen);
 
             if (mMessageTimeoutMs != 0)
             {
@@ -1714,7 +1714,7 @@ namespace TechTool
             byte[] buf = Read();
             if (buf == null)
             {
-                return (float)0;
+                return 0;
             }
 
             // More than 5 bytes ensures the two data bytes and the checksum exist.
@@ -1725,12 +1725,9 @@ namespace TechTool
                 {
                     // use 2 bytes after msg type
                     int tmpData = BitConverter.ToInt16(buf, 3);
-                    // The value is scaled before the checksum test but used only if that test
-                    // passes.
-                    float tmpracehigh = 133f * (float)tmpData / 32686f;
                     if (ChecksumValid(buf, buf.Length))
                     {
-                        mHighPressureTipPoint = (float)tmpracehigh;
+                        mHighPressureTipPoint = 133f * tmpData / 32686f;
                     }
                     else
                     {
@@ -1755,24 +1752,24 @@ namespace TechTool
         public byte[] WriteHighPressureTipPoint(float val)
         {
             // message len includes esc, command, and checksum
-            int msglen = setHighPressureTipPoinMsg.Count();
+            int msglen = setHighPressureTipPointMsg.Count();
             // Inverse of the read scaling. Example: 66.5 becomes 32686*66.5/133 = 16343.
             // Convert.ToInt16 rounds to the nearest integer, with halves going to the even
             // neighbour. It throws OverflowException outside -32768 to 32767, which is beyond
             // roughly ±133.1. Only the low two bytes are sent.
             byte[] tmpInt = BitConverter.GetBytes((int)Convert.ToInt16(32686f * val / 133f));
             // set status in message low-high len-2,3
-            setHighPressureTipPoinMsg[6] = tmpInt[0];
-            setHighPressureTipPoinMsg[7] = tmpInt[1];
+            setHighPressureTipPointMsg[6] = tmpInt[0];
+            setHighPressureTipPointMsg[7] = tmpInt[1];
             // set checksum in message
-            setHighPressureTipPoinMsg[msglen - 1] = Checksum(setHighPressureTipPoinMsg, msglen);
+            setHighPressureTipPointMsg[msglen - 1] = Checksum(setHighPressureTipPointMsg, msglen);
 
             if (Logging.IfLogging())
             {
                 Logging.Info("IFC65XXComms.WriteHighPressureTipPoint() mHighPressureTipPoint=" + val.ToString());
             }
 
-            return setHighPressureTipPoinMsg;
+            return setHighPressureTipPointMsg;
         }
 
         /// <summary>
@@ -1787,13 +1784,13 @@ namespace TechTool
             }
 
             // message len includes esc, command, and checksum
-            int msglen = setHighPressureTipPoinMsg.Count();
+            int msglen = setHighPressureTipPointMsg.Count();
             byte[] tmpInt = BitConverter.GetBytes((int)Convert.ToInt16(32686f * val / 133f));
             // set status in message low-high len-2,3
-            setHighPressureTipPoinMsg[6] = tmpInt[0];
-            setHighPressureTipPoinMsg[7] = tmpInt[1];
+            setHighPressureTipPointMsg[6] = tmpInt[0];
+            setHighPressureTipPointMsg[7] = tmpInt[1];
             // set checksum in message
-            Write(setHighPressureTipPoinMsg, msglen);
+            Write(setHighPressureTipPointMsg, msglen);
 
             if (mMessageTimeoutMs != 0)
             {
@@ -1810,7 +1807,7 @@ namespace TechTool
             }
 
             if (buf[0] == 0xFF &&
-                buf[1] == (byte)2 &&
+                buf[1] == 2 &&
                 buf[2] == 0x90)
             {
                 if (!ChecksumValid(buf, buf.Length))
@@ -1840,11 +1837,11 @@ namespace TechTool
         public byte[] ReadLowPressureTipPoint()
         {
             // message len includes esc, command, and checksum
-            int msglen = getLowPressureTipPoinMsg.Count();
+            int msglen = getLowPressureTipPointMsg.Count();
             // set checksum in message
-            getLowPressureTipPoinMsg[msglen - 1] = Checksum(getLowPressureTipPoinMsg, msglen);
+            getLowPressureTipPointMsg[msglen - 1] = Checksum(getLowPressureTipPointMsg, msglen);
 
-            return getLowPressureTipPoinMsg;
+            return getLowPressureTipPointMsg;
 
         }
 
@@ -1859,12 +1856,12 @@ namespace TechTool
                 return 0;
             }
 
-            float mLowPressureTipPoint = (float)0.0;
+            float mLowPressureTipPoint = 0;
 
             // message len includes esc, command, and checksum
-            int msglen = getLowPressureTipPoinMsg.Count();
+            int msglen = getLowPressureTipPointMsg.Count();
             // set checksum in message
-            Write(getLowPressureTipPoinMsg, msglen);
+            Write(getLowPressureTipPointMsg, msglen);
 
             if (mMessageTimeoutMs != 0)
             {
@@ -1873,7 +1870,7 @@ namespace TechTool
             byte[] buf = Read();
             if (buf == null)
             {
-                return (float)0;
+                return 0;
             }
 
             if (buf.Length > 5)
@@ -1883,10 +1880,9 @@ namespace TechTool
                 {
                     // use 2 bytes after msg type
                     int tmpData = BitConverter.ToInt16(buf, 3);
-                    float tmpracelow = 133f * (float)tmpData / 32686f;
                     if (ChecksumValid(buf, buf.Length))
                     {
-                        mLowPressureTipPoint = (float)tmpracelow;
+                        mLowPressureTipPoint = 133f * tmpData / 32686f;
                     }
                     else
                     {
@@ -1915,20 +1911,20 @@ namespace TechTool
         public byte[] WriteLowPressureTipPoint(float val)
         {
             // message len includes esc, command, and checksum
-            int msglen = setLowPressureTipPoinMsg.Count();
+            int msglen = setLowPressureTipPointMsg.Count();
             byte[] tmpInt = BitConverter.GetBytes((int)Convert.ToInt16(32686f * val / 133f));
             // set status in message low-high len-2,3
-            setLowPressureTipPoinMsg[6] = tmpInt[0];
-            setLowPressureTipPoinMsg[7] = tmpInt[1];
+            setLowPressureTipPointMsg[6] = tmpInt[0];
+            setLowPressureTipPointMsg[7] = tmpInt[1];
             // set checksum in message
-            setLowPressureTipPoinMsg[msglen - 1] = Checksum(setLowPressureTipPoinMsg, msglen);
+            setLowPressureTipPointMsg[msglen - 1] = Checksum(setLowPressureTipPointMsg, msglen);
 
             if (Logging.IfLogging())
             {
                 Logging.Info("IFC65XXComms.WriteLowPressureTipPoint() mLowPressureTipPoint=" + val.ToString());
             }
 
-            return setLowPressureTipPoinMsg;
+            return setLowPressureTipPointMsg;
         }
 
         /// <summary>
@@ -1943,13 +1939,13 @@ namespace TechTool
             }
 
             // message len includes esc, command, and checksum
-            int msglen = setLowPressureTipPoinMsg.Count();
+            int msglen = setLowPressureTipPointMsg.Count();
             byte[] tmpInt = BitConverter.GetBytes((int)Convert.ToInt16(32686f * val / 133f));
             // set status in message low-high len-2,3
-            setLowPressureTipPoinMsg[6] = tmpInt[0];
-            setLowPressureTipPoinMsg[7] = tmpInt[1];
+            setLowPressureTipPointMsg[6] = tmpInt[0];
+            setLowPressureTipPointMsg[7] = tmpInt[1];
             // set checksum in message
-            Write(setLowPressureTipPoinMsg, msglen);
+            Write(setLowPressureTipPointMsg, msglen);
 
             if (mMessageTimeoutMs != 0)
             {
@@ -1966,7 +1962,7 @@ namespace TechTool
             }
 
             if (buf[0] == 0xFF &&
-                buf[1] == (byte)2 &&
+                buf[1] == 2 &&
                 buf[2] == 0x90)
             {
                 if (!ChecksumValid(buf, buf.Length))
@@ -2036,7 +2032,7 @@ namespace TechTool
             {
                 if (ChecksumValid(buf, buf.Length))
                 {
-                    mAlarmEnable = (int)buf[3];
+                    mAlarmEnable = buf[3];
                 }
                 else
                 {
@@ -2107,7 +2103,7 @@ namespace TechTool
             }
 
             if (buf[0] == 0xFF &&
-                buf[1] == (byte)2 &&
+                buf[1] == 2 &&
                 buf[2] == 0x90)
             {
                 if (!ChecksumValid(buf, buf.Length))
@@ -2175,7 +2171,7 @@ namespace TechTool
             {
                 if (ChecksumValid(buf, buf.Length))
                 {
-                    mAlarmEnable = (int)buf[3];
+                    mAlarmEnable = buf[3];
                 }
                 else
                 {
@@ -2246,7 +2242,7 @@ namespace TechTool
             }
 
             if (buf[0] == 0xFF &&
-                buf[1] == (byte)2 &&
+                buf[1] == 2 &&
                 buf[2] == 0x90)
             {
                 if (!ChecksumValid(buf, buf.Length))
@@ -2293,7 +2289,7 @@ namespace TechTool
                 return 0;
             }
 
-            float mFlowDelta = (float)0.0;
+            float mFlowDelta = 0;
 
             // message len includes esc, command, and checksum
             int msglen = getFlowDeltaMsg.Count();
@@ -2307,7 +2303,7 @@ namespace TechTool
             byte[] buf = Read();
             if (buf == null)
             {
-                return (float)0;
+                return 0;
             }
 
             if (buf.Length > 5)
@@ -2317,10 +2313,9 @@ namespace TechTool
                 {
                     // use 2 bytes after msg type
                     int tmpData = BitConverter.ToInt16(buf, 3);
-                    float tmp = 100f * (float)tmpData / 24576f;
                     if (ChecksumValid(buf, buf.Length))
                     {
-                        mFlowDelta = (float)tmp;
+                        mFlowDelta = 100f * tmpData / 24576f;
                     }
                     else
                     {
@@ -2399,7 +2394,7 @@ namespace TechTool
             }
 
             if (buf[0] == 0xFF &&
-                buf[1] == (byte)2 &&
+                buf[1] == 2 &&
                 buf[2] == 0x90)
             {
                 if (!ChecksumValid(buf, buf.Length))
@@ -2471,7 +2466,7 @@ namespace TechTool
                     // use 2 byte, low dest in low memory after msg type
                     if (ChecksumValid(buf, buf.Length))
                     {
-                        mFlowSetpointSettlingTime = (int)BitConverter.ToInt16(buf, 3);
+                        mFlowSetpointSettlingTime = BitConverter.ToInt16(buf, 3);
                     }
                     else
                     {
@@ -2553,7 +2548,7 @@ namespace TechTool
             }
 
             if (buf[0] == 0xFF &&
-                buf[1] == (byte)2 &&
+                buf[1] == 2 &&
                 buf[2] == 0x90)
             {
                 if (!ChecksumValid(buf, buf.Length))
@@ -2600,7 +2595,7 @@ namespace TechTool
                 return 0;
             }
 
-            float mHighFlowTripPoint = (float)0.0;
+            float mHighFlowTripPoint = 0;
 
             // message len includes esc, command, and checksum
             int msglen = getHighFlowTripPointMsg.Count();
@@ -2614,7 +2609,7 @@ namespace TechTool
             byte[] buf = Read();
             if (buf == null)
             {
-                return (float)0;
+                return 0;
             }
 
             if (buf.Length > 5)
@@ -2624,10 +2619,9 @@ namespace TechTool
                 {
                     // use 2 bytes after msg type
                     int tmpData = BitConverter.ToInt16(buf, 3);
-                    float tmphigh = 133f * (float)tmpData / 32686f;
                     if (ChecksumValid(buf, buf.Length))
                     {
-                        mHighFlowTripPoint = (float)tmphigh;
+                        mHighFlowTripPoint = 133f * tmpData / 32686f;
                     }
                     else
                     {
@@ -2709,7 +2703,7 @@ namespace TechTool
             }
 
             if (buf[0] == 0xFF &&
-                buf[1] == (byte)2 &&
+                buf[1] == 2 &&
                 buf[2] == 0x90)
             {
                 if (!ChecksumValid(buf, buf.Length))
@@ -2755,7 +2749,7 @@ namespace TechTool
                 return 0;
             }
 
-            float mLowFlowTripPoint = (float)0.0;
+            float mLowFlowTripPoint = 0;
 
             // message len includes esc, command, and checksum
             int msglen = getLowFlowTripPointMsg.Count();
@@ -2769,7 +2763,7 @@ namespace TechTool
             byte[] buf = Read();
             if (buf == null)
             {
-                return (float)0;
+                return 0;
             }
 
             if (buf.Length > 5)
@@ -2779,10 +2773,9 @@ namespace TechTool
                 {
                     // use 2 bytes after msg type
                     int tmpData = BitConverter.ToInt16(buf, 3);
-                    float tmplow = 133f * (float)tmpData / 32686f;
                     if (ChecksumValid(buf, buf.Length))
                     {
-                        mLowFlowTripPoint = (float)tmplow;
+                        mLowFlowTripPoint = 133f * tmpData / 32686f;
                     }
                     else
                     {
@@ -2861,7 +2854,7 @@ namespace TechTool
             }
 
             if (buf[0] == 0xFF &&
-                buf[1] == (byte)2 &&
+                buf[1] == 2 &&
                 buf[2] == 0x90)
             {
                 if (!ChecksumValid(buf, buf.Length))
@@ -3011,7 +3004,7 @@ namespace TechTool
             }
 
             if (buf[0] == 0xFF &&
-                buf[1] == (byte)2 &&
+                buf[1] == 2 &&
                 buf[2] == 0x90)
             {
                 if (!ChecksumValid(buf, buf.Length))
