@@ -64,7 +64,7 @@ namespace TechTool.ViewModel
         private bool _pressureLowFaultLed;
         private bool _pressureHighFaultLed;
         public Int32 _faultsManuf = 0;
-        private BitArray mLedManuFacutureFaultsBitArr = new BitArray(16);
+        private BitArray mLedManufactureFaultsBitArr = new BitArray(16);
         private bool _criticalFaultsManuf = false;
         private bool _deviceCriticalFaultLed;
         private bool _rezeroFaultLed;
@@ -656,7 +656,7 @@ namespace TechTool.ViewModel
                                 cc = new char[len];
                                 Array.Copy(buf, 4, cc, 0, len);
                             }
-                            ManufModelNumber = AddDashesToManugModelNum(new string(cc)); //formated from decimal byte values to ascii chars
+                            ManufModelNumber = AddDashesToManufModelNum(new string(cc)); //formated from decimal byte values to ascii chars
 
                             if (Logging.IfLogging()) Logging.Info("ProcessReceivedMessage() ManufModelNumber=" + ManufModelNumber);
 
@@ -849,10 +849,8 @@ namespace TechTool.ViewModel
                     case IFC65XXComms.MessageId.READ_PressureFaultsEnable:
                         if (buf[0] == 255 && buf[2] == 142)
                         {
-                            int val = System.BitConverter.ToUInt16(buf, 3);
-                            // Only byte 3 is stored. The wider value read just above is not used.
-                            byte val16 = buf[3];
-                            AlarmData.PressureFaultsEnable = val16;
+                            // Only byte 3 is stored.
+                            AlarmData.PressureFaultsEnable = buf[3];
 
                             if (Logging.IfLogging()) Logging.Info("ProcessReceivedMessage() PressureFaultsEnable=" + AlarmData.PressureFaultsEnable);
 
@@ -879,7 +877,7 @@ namespace TechTool.ViewModel
                             // The scale is 133 over 32686. Raw 32686 gives 133.0, and raw 16343
                             // gives 66.5. The write path must use the inverse of this scale, or
                             // values will drift on each read-back.
-                            float fval = (133.0f * (float)val) / 32686.0f;
+                            float fval = (133.0f * val) / 32686.0f;
                             AlarmData.HighPressureTipPoint = fval;
 
                             if (Logging.IfLogging()) Logging.Info("ProcessReceivedMessage() HighPressureTipPoint=" + AlarmData.HighPressureTipPoint);
@@ -892,7 +890,7 @@ namespace TechTool.ViewModel
                         if ((buf.Length > 5) && buf[0] == 255 && buf[2] == 142)
                         {
                             Int16 val = System.BitConverter.ToInt16(buf, 3);
-                            float fval = (133.0f * (float)val) / 32686.0f;
+                            float fval = (133.0f * val) / 32686.0f;
                             AlarmData.LowPressureTipPoint = fval;
 
                             if (Logging.IfLogging()) Logging.Info("ProcessReceivedMessage() LowPressureTipPoint=" + AlarmData.LowPressureTipPoint);
@@ -931,7 +929,7 @@ namespace TechTool.ViewModel
                             Int16 val = System.BitConverter.ToInt16(buf, 3);
                             // Flow delta uses the 24576 = 100 % scale, not the 133/32686 scale of
                             // the trip points. For example raw 2458 gives about 10.0.
-                            float fval = 100.0f * (float)val / 24576.0f;
+                            float fval = 100.0f * val / 24576.0f;
                             AlarmData.FlowDelta = fval;
 
                             if (Logging.IfLogging()) Logging.Info("ProcessReceivedMessage() FlowDelta=" + AlarmData.FlowDelta);
@@ -958,7 +956,7 @@ namespace TechTool.ViewModel
                             Int16 val = System.BitConverter.ToInt16(buf, 3);
                             // Flow trip points share the pressure tip-point scale: raw 32686 is
                             // 133.0.
-                            float fval = (133.0f * (float)val) / 32686.0f;
+                            float fval = (133.0f * val) / 32686.0f;
                             AlarmData.HighFlowTripPoint = fval;
 
                             if (Logging.IfLogging()) Logging.Info("ProcessReceivedMessage() HighFlowTripPoint=" + AlarmData.HighFlowTripPoint);
@@ -971,7 +969,7 @@ namespace TechTool.ViewModel
                         if ((buf.Length > 5) && buf[0] == 255 && buf[2] == 142)
                         {
                             Int16 val = System.BitConverter.ToInt16(buf, 3);
-                            float fval = (133.0f * (float)val) / 32686.0f;
+                            float fval = (133.0f * val) / 32686.0f;
                             AlarmData.LowFlowTripPoint = fval;
 
                             if (Logging.IfLogging()) Logging.Info("ProcessReceivedMessage() LowFlowTripPoint=" + AlarmData.LowFlowTripPoint);
@@ -1049,7 +1047,7 @@ namespace TechTool.ViewModel
             }
             catch (Exception e)
             {
-                if (Logging.IfLogging()) Logging.Error("ProcessReceivedMessage() Exception: " + e.Message.ToString());
+                if (Logging.IfLogging()) Logging.Error("ProcessReceivedMessage() Exception: " + e.Message);
             }
 
             if (Logging.IfLogging()) Logging.Info("ProcessReceivedMessage() bret=" + bret);
@@ -1062,7 +1060,7 @@ namespace TechTool.ViewModel
         /// "ABCD-123-456-789-0-XY-ZW-". A string too short for a step throws, and the text built up
         /// to that point is returned.
         /// </summary>
-        private string AddDashesToManugModelNum(string rawModelNum)
+        private string AddDashesToManufModelNum(string rawModelNum)
         {
             Int32 rawModelNumPointer = 0;
             string processedModelNum = "";
@@ -2121,13 +2119,13 @@ namespace TechTool.ViewModel
             }
             catch (System.AccessViolationException aexception)
             {
-                Logging.Error("OpenRealtimePath*( AccessViolationException: " + aexception.Message.ToString());
-                MessageBox.Show("Open path failure!\n" + aexception.Message.ToString());
+                Logging.Error("OpenRealtimePath*( AccessViolationException: " + aexception.Message);
+                MessageBox.Show("Open path failure!\n" + aexception.Message);
             }
             catch (Exception exception)
             {
-                Logging.Error("OpenRealtimePath*( Exception: " + exception.Message.ToString());
-                MessageBox.Show("Open path failure!\n" + exception.Message.ToString());
+                Logging.Error("OpenRealtimePath*( Exception: " + exception.Message);
+                MessageBox.Show("Open path failure!\n" + exception.Message);
             }
         }
         #endregion
@@ -2573,17 +2571,17 @@ namespace TechTool.ViewModel
             {
                 _faultsManuf = value;
 
-                mLedManuFacutureFaultsBitArr = new BitArray(new Int32[] { value });
+                mLedManufactureFaultsBitArr = new BitArray(new Int32[] { value });
 
                 // The low nibble, bits 0 to 3, holds the critical manufacturer faults. 0x05 sets
                 // the flag, and 0x10 does not.
                 CriticalFaultsManuf = (value & 0xF) != 0 ? true : false; //Bits 0~3 (devS_G12_Hw_Fault, devS_G12_CheckSum_Fault, devS_SetPtLimit_Fault, devS_VelocityLimit_Fault)
                                                                          //True if any of these fault are asserted
 
-                RezeroFaultLed = mLedManuFacutureFaultsBitArr.Get(4); //bit 4
-                OverPressureFaultLed = mLedManuFacutureFaultsBitArr.Get(5);
-                UnderPressureFaultLed = mLedManuFacutureFaultsBitArr.Get(6);
-                ZeroPressureFaultLed = mLedManuFacutureFaultsBitArr.Get(7);
+                RezeroFaultLed = mLedManufactureFaultsBitArr.Get(4); //bit 4
+                OverPressureFaultLed = mLedManufactureFaultsBitArr.Get(5);
+                UnderPressureFaultLed = mLedManufactureFaultsBitArr.Get(6);
+                ZeroPressureFaultLed = mLedManufactureFaultsBitArr.Get(7);
             }
         }
 
