@@ -23,8 +23,8 @@ namespace TechTool.Model
                 if (this.mDirty != value)
                 {
                     this.mDirty = value;
-                    /// RaisePropertyChangedEvent notifies the UI that a specific property has been changed
-                    /// This way the UI will update whatever value is changed.
+                    // RaisePropertyChangedEvent notifies the UI that a specific property has been changed
+                    // This way the UI will update whatever value is changed.
                     RaisePropertyChangedEvent("AlarmTabDirty");
                 }
             }
@@ -46,107 +46,107 @@ namespace TechTool.Model
             // Tracing is off because this is a constant false. Setting it to true logs how far the
             // checks got before the method returned.
             bool diagnosing = false;
-            if ((mAlarmEnable != mAlarmEnable_current))
+            if (mAlarmEnable != mAlarmEnable_current)
             {
                 return true;
             }
-            if ((mAlarmRelayPolarityNO != mAlarmRelayPolarityNO_current))
+            if (mAlarmRelayPolarityNO != mAlarmRelayPolarityNO_current)
             {
                 return true;
             }
-            if ((mPressureAllSettlingTime != mPressureAllSettlingTime_current))
+            if (mPressureAllSettlingTime != mPressureAllSettlingTime_current)
             {
                 return true;
             }
-            if ((diagnosing))
+            if (diagnosing)
             {
                 Logging.Info("IsAlarmsDirty 1");
             }
-            if ((mRezeroFault != mRezeroFault_current))
+            if (mRezeroFault != mRezeroFault_current)
             {
                 return true;
             }
-            if ((diagnosing))
+            if (diagnosing)
             {
                 Logging.Info("IsAlarmsDirty 2");
             }
-            if ((mInletPressureAlarmEnable != mInletPressureAlarmEnable_current))
+            if (mInletPressureAlarmEnable != mInletPressureAlarmEnable_current)
             {
                 return true;
             }
-            if ((diagnosing))
+            if (diagnosing)
             {
                 Logging.Info("IsAlarmsDirty 3");
             }
-            if ((IsFloatsEqual(2, mHighPressureTipPoint_cmp, mHighPressureTipPoint_current) == false))
+            if (IsFloatsEqual(2, mHighPressureTipPoint_cmp, mHighPressureTipPoint_current) == false)
             {
                 return true;
             }
-            if ((diagnosing))
+            if (diagnosing)
             {
                 Logging.Info("IsAlarmsDirty 4");
             }
-            if ((IsFloatsEqual(2, mLowPressureTipPoint_cmp, mLowPressureTipPoint_current) == false))
+            if (IsFloatsEqual(2, mLowPressureTipPoint_cmp, mLowPressureTipPoint_current) == false)
             {
                 return true;
             }
-            if ((diagnosing))
+            if (diagnosing)
             {
                 Logging.Info("IsAlarmsDirty 5");
             }
-            if ((mSetpointNotFlowAlarmEnable != mSetpointNotFlowAlarmEnable_current))
+            if (mSetpointNotFlowAlarmEnable != mSetpointNotFlowAlarmEnable_current)
             {
                 return true;
             }
-            if ((diagnosing))
+            if (diagnosing)
             {
                 Logging.Info("IsAlarmsDirty 6");
             }
-            if ((IsFloatsEqual(2, mFlowDelta_cmp, mFlowDelta_current) == false))
+            if (IsFloatsEqual(2, mFlowDelta_cmp, mFlowDelta_current) == false)
             {
                 return true;
             }
-            if ((diagnosing))
+            if (diagnosing)
             {
                 Logging.Info("IsAlarmsDirty 7");
             }
-            if ((mFlowSetpointSettlingTime != mFlowSetpointSettlingTime_current))
+            if (mFlowSetpointSettlingTime != mFlowSetpointSettlingTime_current)
             {
                 return true;
             }
-            if ((diagnosing))
+            if (diagnosing)
             {
                 Logging.Info("IsAlarmsDirty 8");
             }
-            if ((mFlowAlarmEnable != mFlowAlarmEnable_current))
+            if (mFlowAlarmEnable != mFlowAlarmEnable_current)
             {
                 return true;
             }
-            if ((diagnosing))
+            if (diagnosing)
             {
                 Logging.Info("IsAlarmsDirty 9");
             }
-            if ((IsFloatsEqual(2, mHighFlowTripPoint_cmp, mHighFlowTripPoint_current) == false))
+            if (IsFloatsEqual(2, mHighFlowTripPoint_cmp, mHighFlowTripPoint_current) == false)
             {
                 return true;
             }
-            if ((diagnosing))
+            if (diagnosing)
             {
                 Logging.Info("IsAlarmsDirty 10");
             }
-            if ((IsFloatsEqual(2, mLowFlowTripPoint_cmp, mLowFlowTripPoint_current) == false))
+            if (IsFloatsEqual(2, mLowFlowTripPoint_cmp, mLowFlowTripPoint_current) == false)
             {
                 return true;
             }
-            if ((diagnosing))
+            if (diagnosing)
             {
                 Logging.Info("IsAlarmsDirty 11");
             }
-            if ((mHighLowSettlingTime != mHighLowSettlingTime_current))
+            if (mHighLowSettlingTime != mHighLowSettlingTime_current)
             {
                 return true;
             }
-            if ((diagnosing))
+            if (diagnosing)
             {
                 Logging.Info("IsAlarmsDirty 12");
             }
@@ -154,11 +154,11 @@ namespace TechTool.Model
             // the same range. Bits 4 to 7 never affect the dirty flag.
             for (int i = 0; i <= 3; i++)
             {
-                if ((diagnosing))
+                if (diagnosing)
                 {
                     Logging.Info("IsAlarmsDirty " + (13 + i).ToString());
                 }
-                if ((mPressureAlarmEnableBitArr_current.Get(i) != mPressureAlarmEnableBitArr.Get(i)))
+                if (mPressureAlarmEnableBitArr_current.Get(i) != mPressureAlarmEnableBitArr.Get(i))
                 {
                     return true;
                 }
@@ -167,16 +167,16 @@ namespace TechTool.Model
             // sets.
             for (int i = 0; i <= (mAlarmRelayEnableBitArr.Length - 1); i++)
             {
-                if ((diagnosing))
+                if (diagnosing)
                 {
                     Logging.Info("IsAlarmsDirty " + (17 + i).ToString());
                 }
-                if ((mAlarmRelayEnableBitArr_current.Get(i) != mAlarmRelayEnableBitArr.Get(i)))
+                if (mAlarmRelayEnableBitArr_current.Get(i) != mAlarmRelayEnableBitArr.Get(i))
                 {
                     return true;
                 }
             }
-            if ((diagnosing))
+            if (diagnosing)
             {
                 Logging.Info("IsAlarmsDirty false");
             }
