@@ -16,22 +16,22 @@ namespace TechTool.ViewModel
         Presenter _vm;
 
         public string OutputFilename {get; set;}
-        private string _od;
+        private string _outputDirectory;
         public string OutputDirectory
         {
-            get { return _od; }
+            get { return _outputDirectory; }
             set
             {
-                _od = value;
+                _outputDirectory = value;
                 RaisePropertyChangedEvent("OutputDirectory");
             }
         }
-        private bool isindef;
+        private bool _isIndefinite;
         public bool IsIndefinite
         {
-            get {return isindef;}
+            get {return _isIndefinite;}
             set {
-                isindef = value;
+                _isIndefinite = value;
                 // Duration is only editable when recording has a fixed end.
                 DurationEnabled = !value;
                 RaisePropertyChangedEvent("IsIndefinite");
@@ -45,11 +45,11 @@ namespace TechTool.ViewModel
                 RaisePropertyChangedEvent("Period");
             }
         }
-		private int d;
+		private int _duration;
         public int Duration {
-            get {return d;}
+            get {return _duration;}
             set {
-                d = value;
+                _duration = value;
                 RaisePropertyChangedEvent("Duration");
 				// Period is re-raised because its validity depends on Duration.
 				RaisePropertyChangedEvent ("Period");
@@ -59,11 +59,11 @@ namespace TechTool.ViewModel
                 }
             }
         }
-		private int p;
+		private int _period;
         public int Period {
-            get {return p;}
+            get {return _period;}
             set {
-                p = value;
+                _period = value;
                 RaisePropertyChangedEvent("Period");
                 if (_vm != null)
                 {
@@ -83,11 +83,11 @@ namespace TechTool.ViewModel
 		/// </summary>
 		Regex DurationRegex = new Regex(@"^\d{1,6}$");
 
-		private bool dEnable;
+		private bool _durationEnabled;
         public bool DurationEnabled {
-            get {return dEnable;}
+            get {return _durationEnabled;}
             set {
-                dEnable = value;
+                _durationEnabled = value;
                 RaisePropertyChangedEvent("DurationEnabled");
                 if (_vm != null)
                 {
