@@ -1,6 +1,6 @@
-using System.ComponentModel;
 using System.Windows;
 using System.Windows.Media;
+using TechTool.Helpers;
 
 namespace CustomControls2
 {
@@ -9,7 +9,7 @@ namespace CustomControls2
     /// owner's button value under its registered name, which is the name NotifyPropertyChanged
     /// receives; an unset value falls back to a plain look.
     /// </summary>
-    public class ButtonsProperties : INotifyPropertyChanged
+    public class ButtonsProperties : ObservableObject
     {
         private readonly FloatUpDownTextBox mOwner;
 
@@ -18,15 +18,9 @@ namespace CustomControls2
             mOwner = owner;
         }
 
-        public event PropertyChangedEventHandler PropertyChanged;
-
         public void NotifyPropertyChanged(string propertyName)
         {
-            PropertyChangedEventHandler handler = PropertyChanged;
-            if (handler != null)
-            {
-                handler(this, new PropertyChangedEventArgs(propertyName));
-            }
+            RaisePropertyChangedEvent(propertyName);
         }
 
         public Brush ButtonBackground
